@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -558,7 +557,7 @@ namespace Copter
                     if (caveHeight - blockHeight > copterHeight)
                         caveHeight--;
                 }
-                int newEdge = (int)Math.Floor(prvBlock.edge + stepSize);
+                int newEdge = (int)Math.Floor((double)prvBlock.edge + stepSize);
 
                 // We need to randomize the blocks as well so we can have nice boundaries everywhere
                 int newBlock = -1;
