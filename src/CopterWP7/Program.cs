@@ -5,7 +5,10 @@ namespace Copter
         static void Main()
         {
             using (var game = new CopterScreen())
+            {
+                game.Components.Add(new PhoneInput(game));
                 game.Run();
+            }
         }
     }
 }

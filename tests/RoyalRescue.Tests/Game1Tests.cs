@@ -11,6 +11,7 @@ public class Game1Tests
     {
         using (var game = new Game1())
         {
+            game.Components.Add(new PhoneInput(game));
             game.RunOneFrame();
 
             var pixel = new Color[1];
