@@ -68,6 +68,7 @@ namespace Copter
             objectBonus = Content.Load<Texture2D>("object");
             soundTextOn = Content.Load<Texture2D>("soundOn");
             soundTextOff = Content.Load<Texture2D>("soundOff");
+            song = Content.Load<Song>("song");
         }
 
         protected override void UnloadContent()
@@ -142,6 +143,7 @@ namespace Copter
                 if (sound && !playing)
                 {
                     playing = true;
+                    MediaPlayer.Play(song);
                 }
 
                 if (obstacle2Position.X + obstacle2.Width > 0)
@@ -264,6 +266,7 @@ namespace Copter
             else
             {
                 spriteBatch.Draw(start, new Rectangle(0, 0, 800, 480), Color.White);
+                spriteBatch.Draw(sound ? soundTextOn : soundTextOff, soundBox, Color.White);
                 spriteBatch.DrawString(font, "Best score: " + bestScore.ToString("00") + " | Last score: " + lastScore.ToString("00"), new Vector2(50, 440), Color.White);
             }
             spriteBatch.End();
