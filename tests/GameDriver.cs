@@ -12,9 +12,14 @@ public static class GameDriver
     static readonly BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
     static int touchId = 1000;
 
+    static object Platform(Game game)
+    {
+        return typeof(Game).GetField("Platform", Private).GetValue(game);
+    }
+
     public static void Frames(Game game, int count = 1)
     {
-        object platform = typeof(Game).GetField("Platform", Private).GetValue(game);
+        object platform = Platform(game);
         for (int i = 0; i < count; i++)
         {
             platform.GetType().GetMethod("SdlRunLoop", Private).Invoke(platform, null);
@@ -30,6 +35,13 @@ public static class GameDriver
         Frames(game);
     }
 
+    // One finger held down in the middle of the screen, or lifted
+    public static void Touch(Game game, TouchLocationState state)
+    {
+        PhoneInput.Touch(1, state, new Vector2(400, 240));
+        Frames(game);
+    }
+
     public static Vector2 Center(Rectangle area)
     {
         return new Vector2(area.Center.X, area.Center.Y);
@@ -42,8 +54,7 @@ public static class GameDriver
 
     public static bool IsExiting(Game game)
     {
-        object platform = typeof(Game).GetField("Platform", Private).GetValue(game);
-        return Field<int>(platform, "_isExiting") > 0;
+        return Field<int>(Platform(game), "_isExiting") > 0;
     }
 
     public static Color Pixel(Game game, int x, int y)

@@ -40,16 +40,10 @@ public class CopterScreenTests : IDisposable
         Tap(game, Center(Field<MenuItem>(game, menu).Destination));
     }
 
-    void Touch(TouchLocationState state)
-    {
-        PhoneInput.Touch(1, state, new Vector2(400, 240));
-        Frames(game);
-    }
-
     void FlyUntilCrash()
     {
-        Touch(TouchLocationState.Pressed);
-        Touch(TouchLocationState.Released);
+        Touch(game, TouchLocationState.Pressed);
+        Touch(game, TouchLocationState.Released);
         for (int i = 0; i < 200 && !Field<bool>(game, "crashed"); i++)
             Frames(game);
         Assert.True(Field<bool>(game, "crashed"));
@@ -72,12 +66,12 @@ public class CopterScreenTests : IDisposable
         Assert.Equal(Play, Field<int>(game, "gameState"));
         Assert.False(Field<MenuItem>(game, "playMenu").Visible);
 
-        Touch(TouchLocationState.Pressed);
+        Touch(game, TouchLocationState.Pressed);
         Frames(game, 4);
         int climbed = Field<int>(game, "copterY");
         Assert.True(climbed < 240);
         Assert.True(Field<int>(game, "distance") > 0);
-        Touch(TouchLocationState.Released);
+        Touch(game, TouchLocationState.Released);
         Frames(game, 4);
         Assert.True(Field<int>(game, "copterY") > climbed);
 
@@ -99,8 +93,8 @@ public class CopterScreenTests : IDisposable
     {
         Start();
         TapMenu("playMenu");
-        Touch(TouchLocationState.Pressed);
-        Touch(TouchLocationState.Released);
+        Touch(game, TouchLocationState.Pressed);
+        Touch(game, TouchLocationState.Released);
 
         Tap(game, new Vector2(780, 460));
         int distance = Field<int>(game, "distance");
@@ -147,7 +141,7 @@ public class CopterScreenTests : IDisposable
         TapMenu("playMenu");
         var counter = new UpdateCounter(game);
         game.Components.Add(counter);
-        Touch(TouchLocationState.Pressed);
+        Touch(game, TouchLocationState.Pressed);
         Frames(game, 4);
         Assert.Equal(2 * counter.Updates, Field<int>(game, "distance"));
     }
@@ -170,7 +164,7 @@ public class CopterScreenTests : IDisposable
     {
         Start();
         TapMenu("playMenu");
-        Touch(TouchLocationState.Pressed);
+        Touch(game, TouchLocationState.Pressed);
 
         input.PressBack();
         Frames(game, 2);

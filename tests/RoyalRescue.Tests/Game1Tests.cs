@@ -29,12 +29,6 @@ public class Game1Tests : IDisposable
         game.Dispose();
     }
 
-    void Touch(TouchLocationState state)
-    {
-        PhoneInput.Touch(1, state, new Vector2(400, 240));
-        Frames(game);
-    }
-
     float Score()
     {
         return Field<float>(game, "distance") + 100 * Field<int>(game, "bonus");
@@ -60,11 +54,11 @@ public class Game1Tests : IDisposable
     public void FliesAndCrashesAndTheMenuShowsTheScore()
     {
         Tap(game, StartButton);
-        Touch(TouchLocationState.Pressed);
+        Touch(game, TouchLocationState.Pressed);
         Frames(game, 3);
         float climbed = Field<Vector2>(game, "position").Y;
         Assert.True(climbed < 150);
-        Touch(TouchLocationState.Released);
+        Touch(game, TouchLocationState.Released);
         Frames(game, 3);
         Assert.True(Field<Vector2>(game, "position").Y > climbed);
         Assert.True(Field<float>(game, "scrollSpeed") > 10);
