@@ -117,7 +117,7 @@ public class Game1Tests : IDisposable
     }
 
     [Fact]
-    public void TheSoundBoxFlipsTheSoundAndARoundWithSoundPlaysTheSong()
+    public void TheSoundBoxFlipsTheSoundAndARoundWithSoundPlaysTheSongUntilItIsSwitchedOff()
     {
         Tap(game, SoundBox);
         Assert.False(Field<bool>(game, "sound"));
@@ -130,6 +130,14 @@ public class Game1Tests : IDisposable
         Tap(game, SoundBox);
         Assert.True(Field<bool>(game, "sound"));
         Assert.Equal(new Color(0x30, 0xA0, 0x30), Pixel(game, 610, 50));
+        Tap(game, StartButton);
+        Assert.Equal(MediaState.Playing, MediaPlayer.State);
+
+        input.PressBack();
+        Frames(game, 66);
+        Tap(game, SoundBox);
+        Assert.NotEqual(MediaState.Playing, MediaPlayer.State);
+        Tap(game, SoundBox);
         Tap(game, StartButton);
         Assert.Equal(MediaState.Playing, MediaPlayer.State);
     }

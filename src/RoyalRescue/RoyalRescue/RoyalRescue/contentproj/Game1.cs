@@ -114,6 +114,11 @@ namespace Copter
                         if (tl.State == TouchLocationState.Released)
                         {
                             sound = !sound;
+                            if (!sound)
+                            {
+                                MediaPlayer.Stop();
+                                playing = false;
+                            }
                         }
                     }
                     else if (tl.Position.X >= 521 && tl.Position.X <= 707 && tl.Position.Y >= 204 && tl.Position.Y <= 273)
