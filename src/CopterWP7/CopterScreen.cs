@@ -837,15 +837,15 @@ namespace Copter
 		/// <param name="e"></param>
 		void OnSpeedMenuClick(object sender, EventArgs e)
         {
-            settings.Speed = settings.Speed == 1 ? 2 : settings.Speed == 2 ? 3 : 1;
-            speedMenu.ValueText = settings.Speed == 1 ? "Normal" : settings.Speed == 2 ? "Fast" : "Crazy";
+            settings.Speed = settings.Speed == SPEED_LOW ? SPEED_MEDIUM : settings.Speed == SPEED_MEDIUM ? SPEED_HIGH : SPEED_LOW;
+            speedMenu.ValueText = settings.Speed == SPEED_LOW ? "Normal" : settings.Speed == SPEED_MEDIUM ? "Fast" : "Crazy";
             saveState();
         }
 
         void OnBackgroundMenuClick(object sender, EventArgs e)
         {
-            settings.Background = settings.Background == 1 ? 2 : settings.Background == 2 ? 3 : 1;
-            backgroundMenu.ValueText = settings.Background == 1 ? "Classic" : settings.Background == 2 ? "Rock cave" : "Ice cave";
+            settings.Background = settings.Background == BACKGROUND_CLASSIC ? BACKGROUND_CAVE : settings.Background == BACKGROUND_CAVE ? BACKGROUND_ICE : BACKGROUND_CLASSIC;
+            backgroundMenu.ValueText = settings.Background == BACKGROUND_CLASSIC ? "Classic" : settings.Background == BACKGROUND_CAVE ? "Rock cave" : "Ice cave";
             saveState();
         }
 
