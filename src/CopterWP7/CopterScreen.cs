@@ -344,8 +344,7 @@ namespace Copter
             gasStartTime = -1;
             noGasStartTime = -1;
             int caveEdge = 40;
-            int caveHeight = gheight - 2 * caveEdge;
-            this.caveHeight = caveHeight;
+            caveHeight = gheight - 2 * caveEdge;
 
             blockHeight = gheight / 5;
 			cavePosition = 0;
@@ -441,13 +440,11 @@ namespace Copter
             }
             foreach (TouchLocation tl in touchCollection)
             {
-                GameComponent entity;
                 bool touchConsumed = false;
                 // Go all over the entries and find if there is a component that can receive the touch messages
                 foreach (IGameComponent component in Components)
                 {
-                    entity = component as GameComponent;
-                    if (entity is IProcessTouch && gameState == GAME_STATE_MENU && (entity as IProcessTouch).ProcessTouch(tl))
+                    if (component is IProcessTouch touchable && gameState == GAME_STATE_MENU && touchable.ProcessTouch(tl))
                     {
                         touchConsumed = true;
                         break;
@@ -530,15 +527,14 @@ namespace Copter
 
             // We have to choose the speed of the copter. If it hold gas then he is going to climb very fast and if we are 
             // not pushing he is going down
-            long l = nowtime;
             if (gasStartTime != -1)
             {
-                int speed = (int)Math.Floor((l - gasStartTime) / 50.0);
+                int speed = (int)Math.Floor((nowtime - gasStartTime) / 50.0);
                 copterY -= Math.Min(speed, 6);
             }
             else
             {
-                int speed = (int)Math.Floor((l - noGasStartTime) / 30.0);
+                int speed = (int)Math.Floor((nowtime - noGasStartTime) / 30.0);
                 copterY += Math.Min(speed, 9);
             }
             nowtime += settings.Speed == SPEED_LOW ? 50 : settings.Speed == SPEED_MEDIUM ? 40 : 30;
@@ -557,7 +553,7 @@ namespace Copter
                     if (caveHeight - blockHeight > copterHeight)
                         caveHeight--;
                 }
-                int newEdge = (int)Math.Floor((double)prvBlock.edge + stepSize);
+                int newEdge = prvBlock.edge + stepSize;
 
                 // We need to randomize the blocks as well so we can have nice boundaries everywhere
                 int newBlock = -1;
@@ -577,7 +573,7 @@ namespace Copter
 			// Notice - we are not checking colusion bases on pixels. This can feel a bit strange
 			// when a user crashes although he didn't get close to the block, but we asume that
 			// it will not be so apparent
-			for (int i = (int)Math.Floor(copterX / blockWidth * 1.0); i < (int)Math.Floor((copterX + copterWidth) / blockWidth * 1.0) && !crashed; i++)
+			for (int i = copterX / blockWidth; i < (copterX + copterWidth) / blockWidth && !crashed; i++)
             {
                 Block c = cave[(cavePosition + i + 1) % cave.Length];
                 if (copterY <= c.edge || copterY + copterHeight >= c.edge + c.height)

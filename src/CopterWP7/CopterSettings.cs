@@ -60,7 +60,7 @@ namespace Copter
             }
             else
             {
-                setting = new CopterSettings() as CopterSettings;
+                setting = new CopterSettings();
             }
             return setting;
         }
