@@ -153,7 +153,6 @@ namespace Copter
 
                 if (obstacle2Position.X + obstacle2.Width > 0)
                 {
-                    Random rand2 = new Random();
                     obstacle2Position.X -= scrollSpeed;
                 }
                 else
